@@ -258,7 +258,6 @@ namespace LORVIVIO.Rag.Processor
         private void ProcessDestroyMessage(RemotePacketEventArgs e, IWidget widget)
         {
             widget.Destroy();
-            WidgetDestroyed(widget);
         }
 
         /// <summary>
