@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using LORVIVIO.Base.Logging;
 using LORVIVIO.Rag.Core;

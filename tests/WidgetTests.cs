@@ -155,8 +155,7 @@ namespace LORVIVIO.Tests
             matrix.Value = new[] { new[] { 1f, 0f, 0f }, new[] { 0f, 1f, 0f }, new[] { 0f, 0f, 3f } };
             RemotePacket sent = new RemotePacket(h.Pipe.Writes.Single(), 0);
             Assert.Equal(36, sent.Length);
-            sent.ReadToEnd();
-            Assert.Equal(3f, System.BitConverter.ToSingle(h.Pipe.Writes[0], 12 + 32));
+            Assert.Equal(3f, Enumerable.Range(0, 9).Select(i => sent.ReadFloat()).ToArray()[8]);
         }
 
         [Fact]
