@@ -242,15 +242,6 @@ namespace LORVIVIO.Rag.Processor
                 }
                 TrackWidget(remoteWidget);
             }
-            else
-            {
-                // These errors are logged here, and ProcessRemotePacket logs the same list again
-                // because e is still not handled.
-                foreach(String errMessage in e.ErrorMessages)
-                {
-                    _log.ErrorCtx(PacketProcessorCtx, errMessage);
-                }
-            }
             OnWidgetCreated(remoteWidget);
             return remoteWidget;
         }

@@ -311,13 +311,6 @@ namespace LORVIVIO.Rag.Core
 
                 TrackWidget(newWidget);
             }
-            else
-            {
-                foreach (string error in args.ErrorMessages)
-                {
-                    _log.ErrorCtx(PACKET_PROCESSOR_CTX, error);
-                }
-            }
 
             OnWidgetCreated(newWidget);
             return newWidget;
