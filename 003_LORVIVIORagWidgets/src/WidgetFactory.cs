@@ -98,13 +98,13 @@ namespace LORVIVIO.Rag.Widgets
         /// <param name="assembly"></param>
         private void RegisterWidgetTypesInAssembly(Assembly assembly)
         {
-            Type widgetInteface = typeof(IWidget);
+            Type widgetInterface = typeof(IWidget);
             // GetTypes throws if any type in the assembly cannot be loaded, which would stop
             // discovery inside the constructor.
             IEnumerable<Type> types = assembly.GetTypes().Where(type => type.IsClass && !type.IsAbstract);
             foreach (Type type in types)
             {
-                if (!widgetInteface.IsAssignableFrom(type))
+                if (!widgetInterface.IsAssignableFrom(type))
                     continue;
 
                 // Only the attribute declared on the type itself counts; a subclass does not
