@@ -109,7 +109,7 @@ namespace LORVIVIO.Rag.Processor
             {
                 Byte[] uncompressedBuffer = packet.DecompressData();
                 int bytesRead = 0;
-                const int PreambleLength = 12;
+                const int PreambleLength = RemotePacket.HeaderLength;
                 while (bytesRead < uncompressedBuffer.Length)
                 {
                     if (uncompressedBuffer.Length - bytesRead < PreambleLength)

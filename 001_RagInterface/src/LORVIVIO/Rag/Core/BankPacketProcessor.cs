@@ -154,7 +154,7 @@ namespace LORVIVIO.Rag.Core
                     RemotePacket remotePacket = new RemotePacket(decompressedPacketBytes, start);
                     // Each remote packet is a 12-byte header followed by Length bytes of payload.
                     // A packet with Length 8 at offset 0 moves the cursor to 20.
-                    start = start + 12 + remotePacket.Length;
+                    start = start + RemotePacket.HeaderLength + remotePacket.Length;
 
                     // Packets are applied in stream order, because a create must be processed
                     // before any later message that uses the same id.
