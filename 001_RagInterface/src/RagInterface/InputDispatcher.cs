@@ -69,7 +69,6 @@ namespace RagInterface
 
             int count = 0;
             FloatToInt converter;
-            converter.u = 0;
 
             converter.u = (uint)evt;
             // Values are written lowest byte first, which is little-endian order.
@@ -97,8 +96,6 @@ namespace RagInterface
 
             int count = 0;
             FloatToInt converter;
-            converter.u = 0;
-            converter.f = 0;
 
             converter.u = (uint)evt;
             packet[count++] = (byte)(converter.u);
