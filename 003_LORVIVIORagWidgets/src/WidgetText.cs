@@ -294,25 +294,25 @@ namespace LORVIVIO.Rag.Widgets
                         VariablesTextPacketbuilder.Write(Boolean.Parse(Text));
                         break;
                     case (TextDataType.Float):
-                        VariablesTextPacketbuilder.Write((float.Parse(Text)));
+                        VariablesTextPacketbuilder.Write(float.Parse(Text));
                         break;
                     case (TextDataType.UnsignedShort):
-                        VariablesTextPacketbuilder.Write((ushort.Parse(Text)));
+                        VariablesTextPacketbuilder.Write(ushort.Parse(Text));
                         break;
                     case (TextDataType.Short):
-                        VariablesTextPacketbuilder.Write((short.Parse(Text)));
+                        VariablesTextPacketbuilder.Write(short.Parse(Text));
                         break;
                     case (TextDataType.UnsignedInteger):
-                        VariablesTextPacketbuilder.Write((uint.Parse(Text)));
+                        VariablesTextPacketbuilder.Write(uint.Parse(Text));
                         break;
                     case (TextDataType.Integer):
-                        VariablesTextPacketbuilder.Write((int.Parse(Text)));
+                        VariablesTextPacketbuilder.Write(int.Parse(Text));
                         break;
                     case (TextDataType.UnsignedLong):
-                        VariablesTextPacketbuilder.Write((ulong.Parse(Text)));
+                        VariablesTextPacketbuilder.Write(ulong.Parse(Text));
                         break;
                     case (TextDataType.Long):
-                        VariablesTextPacketbuilder.Write((long.Parse(Text)));
+                        VariablesTextPacketbuilder.Write(long.Parse(Text));
                         break;
                 }
                 Dispatcher.SendPacketAsync(VariablesTextPacketbuilder.ToRemotePacket());
@@ -337,8 +337,8 @@ namespace LORVIVIO.Rag.Widgets
 
                 RemotePacketBuilder TextPacketbuilder = new RemotePacketBuilder(
                     (ushort)BankCommand.PacketChanged, Guid.ToInteger(), Id);
-                TextPacketbuilder.Write((ushort)portionLength);
-                TextPacketbuilder.Write((ushort)offset);
+                TextPacketbuilder.Write(portionLength);
+                TextPacketbuilder.Write(offset);
                 // The countdown reaches 0 on the final chunk, which is the signal the receiver
                 // uses to commit the text.
                 TextPacketbuilder.Write((short)(packetCount - 1));
