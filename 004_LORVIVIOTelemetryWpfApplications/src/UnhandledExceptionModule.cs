@@ -41,16 +41,14 @@ public class
     OnUnhandledException(object s, 
         System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
     {
-        Exception ex = e.Exception;
-        this.OnUnhandledException(ex);
+        this.OnUnhandledException(e.Exception);
     }
 
     private void
     OnUnhandledException(object s, UnhandledExceptionEventArgs e)
     {
-        // ExceptionObject need not be an Exception, so ex can be null here.
-        Exception ex = e.ExceptionObject as Exception;
-        this.OnUnhandledException(ex);
+        // ExceptionObject need not be an Exception, so the exception passed on can be null.
+        this.OnUnhandledException(e.ExceptionObject as Exception);
     }
 
     private void 
