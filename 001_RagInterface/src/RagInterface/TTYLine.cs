@@ -295,7 +295,7 @@ namespace RagInterface
         /// <summary>
         /// The prefix character code sent with a colored message by the game
         /// </summary>
-        public static string ColorCodeCharacter = Convert.ToChar(27).ToString();
+        public static string ColorCodeCharacter = sm_textColorCodePrefix;
 
         public string Text
         {
