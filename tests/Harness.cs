@@ -54,7 +54,7 @@ namespace LORVIVIO.Tests
     }
 
     /// <summary>
-    /// The processor of 002 on a FakePipe, with its log kept in a string.
+    /// The processor of LORVIVIO.Rag.Processor on a FakePipe, with its log kept in a string.
     /// </summary>
     public class Harness
     {
